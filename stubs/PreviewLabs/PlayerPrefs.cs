@@ -1,0 +1,53 @@
+// Stand-in for the PreviewLabs PlayerPrefs script, not the original: values kept in memory, read from
+// one plain file of key=value lines on first use and written to it by Flush.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace PreviewLabs {
+
+	public static class PlayerPrefs {
+		private static string path = "PlayerPrefs.txt";
+		private static Dictionary<string, string> values;
+
+		// Host hook: reads the prefs from this file, as a new launch of the app would.
+		public static void Open(string file) {
+			path = file;
+			values = new Dictionary<string, string>();
+			if(File.Exists(path)) {
+				foreach(string line in File.ReadAllLines(path)) {
+					values[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+				}
+			}
+		}
+
+		private static string Get(string key) {
+			if(values == null) Open(path);
+			string value;
+			return values.TryGetValue(key, out value) ? value : null;
+		}
+
+		public static int GetInt(string key, int defaultValue) {
+			return Get(key) == null ? defaultValue : int.Parse(Get(key));
+		}
+
+		public static bool GetBool(string key, bool defaultValue) {
+			return Get(key) == null ? defaultValue : bool.Parse(Get(key));
+		}
+
+		public static void SetInt(string key, int value) {
+			Get(key);
+			values[key] = value.ToString();
+		}
+
+		public static void SetBool(string key, bool value) {
+			Get(key);
+			values[key] = value.ToString();
+		}
+
+		public static void Flush() {
+			Get("");
+			File.WriteAllLines(path, values.Select(pair => pair.Key + "=" + pair.Value));
+		}
+	}
+}
