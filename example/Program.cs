@@ -141,7 +141,7 @@ public static class Program {
 		game.blockPrefabs = new Blocks[11];
 		foreach(int width in new[] { 1, 2, 3, 4, 5, 6, 7, 10 }) {
 			GameObject block = Make("Block" + width, 0, 0, null, "Block");
-			Box(block, width / 2.0f, -0.5f, width, 1);
+			Box(block, width / 2.0f, -0.25f, width, 0.5f);
 			game.blockPrefabs[width] = Host.Prefab(block).AddComponent<Blocks>();
 		}
 		GameObject enemy = Make("Enemy", 0, 0, null, "Enemy");
