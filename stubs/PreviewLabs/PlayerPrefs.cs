@@ -28,11 +28,13 @@ namespace PreviewLabs {
 		}
 
 		public static int GetInt(string key, int defaultValue) {
-			return Get(key) == null ? defaultValue : int.Parse(Get(key));
+			string value = Get(key);
+			return value == null ? defaultValue : int.Parse(value);
 		}
 
 		public static bool GetBool(string key, bool defaultValue) {
-			return Get(key) == null ? defaultValue : bool.Parse(Get(key));
+			string value = Get(key);
+			return value == null ? defaultValue : bool.Parse(value);
 		}
 
 		public static void SetInt(string key, int value) {

@@ -16,9 +16,13 @@ namespace UnityEngine {
 			return new Vector3();
 		}
 
+		private Vector3 Centre {
+			get { return transform.position + center; }
+		}
+
 		// How far the two boxes overlap along x (axis 0) or y (axis 1); negative when apart.
 		internal float Overlap(Collider other, int axis) {
-			Vector3 a = transform.position + center, b = other.transform.position + other.center;
+			Vector3 a = Centre, b = other.Centre;
 			Vector3 ea = Extents(), eb = other.Extents();
 			return axis == 0 ? ea.x + eb.x - Math.Abs(a.x - b.x) : ea.y + eb.y - Math.Abs(a.y - b.y);
 		}
@@ -28,8 +32,8 @@ namespace UnityEngine {
 		}
 
 		internal bool Ahead(Collider other, int axis, float distance) {
-			Vector3 a = transform.position + center, b = other.transform.position + other.center;
-			return Overlap(other, 1 - axis) > Skin && (axis == 0 ? b.x - a.x : b.y - a.y) * distance > 0.0f;
+			Vector3 gap = other.Centre - Centre;
+			return Overlap(other, 1 - axis) > Skin && (axis == 0 ? gap.x : gap.y) * distance > 0.0f;
 		}
 	}
 
@@ -57,17 +61,17 @@ namespace UnityEngine {
 
 		// Moves along x, then y, each stopped at the first solid face; each collider touched gets a hit message.
 		public void Move(Vector3 motion) {
-			List<Collider> hits = new List<Collider>();
-			Sweep(0, motion.x, hits);
-			isGrounded = Sweep(1, motion.y, hits) && motion.y < 0.0f;
+			List<Collider> colliders = Host.Colliders(), hits = new List<Collider>();
+			Sweep(0, motion.x, colliders, hits);
+			isGrounded = Sweep(1, motion.y, colliders, hits) && motion.y < 0.0f;
 			foreach(Collider hit in hits) {
 				gameObject.Send("OnControllerColliderHit", new ControllerColliderHit { collider = hit, moveDirection = motion.normalized });
 			}
 		}
 
-		bool Sweep(int axis, float distance, List<Collider> hits) {
+		bool Sweep(int axis, float distance, List<Collider> colliders, List<Collider> hits) {
 			Collider hit = null;
-			foreach(Collider other in Host.Colliders()) {
+			foreach(Collider other in colliders) {
 				if(other.isTrigger || Owns(other.transform) || Touches(other) || !Ahead(other, axis, distance)) continue;
 				float gap = Math.Max(0.0f, -Overlap(other, axis));
 				if(gap < Math.Abs(distance)) {
