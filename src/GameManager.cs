@@ -298,7 +298,7 @@ public class GameManager : MonoBehaviour {
 			int enemyLocation = (Random.Range(0, pattern) + location) % 10;
 			Enemy enemy = Instantiate(enemyPrefabs[0]
 				, new Vector3(enemyLocation - 5, -floorId * blockInterval, 0.0f), Quaternion.identity) as Enemy;
-			enemy.SetDirection(Random.Range(0, 2) == 0 ? true : false);
+			enemy.SetDirection(Random.Range(0, 2) == 0);
 		}
 
 		createdFloorId = Mathf.Max(createdFloorId, floorId);
