@@ -264,9 +264,9 @@ public class Character : MonoBehaviour {
 		}
 	}
 
-	private void OnTriggerEnter(Collider hit) {
+	private void OnTriggerEnter(Collider other) {
 		// 基本的にやられる
-		if(hit.tag == "Boss" || hit.tag == "Top" || hit.tag == "Bottom") {
+		if(other.tag == "Boss" || other.tag == "Top" || other.tag == "Bottom") {
 			if(state == STATE.help) {
 				nextState = STATE.wait;
 			} else {
