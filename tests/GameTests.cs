@@ -1,4 +1,4 @@
-// One test a job of JOBS.md, then the rules the jobs rest on; the scenes come from the example's builders.
+// One test a job the game does, then the rules the jobs rest on; the scenes come from the example's builders.
 using System;
 using System.IO;
 using System.Linq;
@@ -77,7 +77,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J1_TitleShowsTheBestRecordsOfAnEarlierRun() {
+	public void TitleShowsTheBestRecordsOfAnEarlierRun() {
 		StaticParameter.Instance.clear = new[] { 2, 0, 5, 42 };
 		StaticParameter.Instance.Save();
 		Launch();
@@ -85,7 +85,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J2_MenuSlidesAndBackReturnsFromSidePanelsOrShowsTheFinishAd() {
+	public void MenuSlidesAndBackReturnsFromSidePanelsOrShowsTheFinishAd() {
 		Transform menu = Program.title.menu.transform;
 		Play("tap Start", "wait 0.25");
 		Assert.Equal(-320, menu.localPosition.x, 3);
@@ -101,7 +101,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J3_SoundGoesOffAndOnKeepingItsVolumeAndHoldsOnTheNextStart() {
+	public void SoundGoesOffAndOnKeepingItsVolumeAndHoldsOnTheNextStart() {
 		Play("tap Sound");
 		Assert.Equal("Sound OFF", Text("Sound"));
 		Launch();
@@ -117,7 +117,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J4_EachModeOpensTheGameWithItsClearFloor() {
+	public void EachModeOpensTheGameWithItsClearFloor() {
 		foreach(var mode in new[] { ("Easy", 250), ("Normal", 500), ("Hard", 1000), ("Endless", -1) }) {
 			Launch();
 			Play("tap " + mode.Item1);
@@ -128,7 +128,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J5_FloorsAreBuiltAheadAndRemovedAboveWhileTheWallsLeapfrog() {
+	public void FloorsAreBuiltAheadAndRemovedAboveWhileTheWallsLeapfrog() {
 		Play("tap Endless");
 		Assert.Equal(new[] { 0, 1, 2, 3 }, Object.FindObjectsOfType<Blocks>().Select(b => b.floorId).Distinct().OrderBy(f => f));
 		Assert.Equal(-6.0f, Object.FindObjectsOfType<Enemy>().Single().transform.position.y);
@@ -141,7 +141,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J6_TiltingWalksThePlayerOffItsBlockOntoALowerFloor() {
+	public void TiltingWalksThePlayerOffItsBlockOntoALowerFloor() {
 		Play("tap Easy", "tilt 0.3", "wait 1.5", "tilt 0", "wait 1");
 		int floorId = Game.GetCurrentFloorId();
 		Assert.True(floorId > 0);
@@ -152,7 +152,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J7_LandingOnAnEnemyKnocksItOut() {
+	public void LandingOnAnEnemyKnocksItOut() {
 		Play("tap Easy", "wait 0.1");
 		Enemy enemy = PlaceEnemy(1, true);
 		Player.transform.position = new Vector3(1.5f, 3.0f, 0);
@@ -166,7 +166,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J8_ACompanionWaitsOnEveryThirtiethFloorAndWakesWhenTouched() {
+	public void ACompanionWaitsOnEveryThirtiethFloorAndWakesWhenTouched() {
 		Play("tap Easy", "wait 0.5");
 		for(int floorId = 1; floorId <= 29; floorId++) LandOn(floorId);
 		Character friend = Game.characters.Single(c => c.GetState() == Character.STATE.help);
@@ -179,7 +179,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J9_TheBossComesDownWithinTwelveOfTheCameraAndDownsThePlayer() {
+	public void TheBossComesDownWithinTwelveOfTheCameraAndDownsThePlayer() {
 		Play("tap Easy", "wait 1");
 		Assert.Equal(11.0f, Program.boss.transform.position.y, 1);
 		LandOn(1);
@@ -193,7 +193,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J10_GameOverStopsPlaySavesTheEndlessFloorAndLeadsToRetryOrTitle() {
+	public void GameOverStopsPlaySavesTheEndlessFloorAndLeadsToRetryOrTitle() {
 		Play("tap Endless", "wait 0.1");
 		LandOn(1);
 		LandOn(2);
@@ -210,7 +210,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J11_LandingOnTheLastFloorClearsTheModeAndSavesTheRescuedCount() {
+	public void LandingOnTheLastFloorClearsTheModeAndSavesTheRescuedCount() {
 		PlayShortEasy(3);
 		LandOn(1);
 		LandOn(2);
@@ -222,7 +222,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J12_BackPausesAndBackOrContinueResumes() {
+	public void BackPausesAndBackOrContinueResumes() {
 		Play("tap Easy", "wait 0.5", "back", "wait 1");
 		float bossY = Program.boss.transform.position.y;
 		Assert.Equal(Game.pauseTween.to.y, Game.pauseTween.position.y);
@@ -238,7 +238,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J13_LinksOpenTheAppWallAndStorePageAndTheIconAdShowsOncePerRun() {
+	public void LinksOpenTheAppWallAndStorePageAndTheIconAdShowsOncePerRun() {
 		Play("tap MoreApps", "tap Easy", "tap Review", "tap MoreApps", "tap Title");
 		string text = TakePrinted();
 		Assert.Equal(2, text.Split("[android] jp.basicinc.gamefeat.android.sdk.controller.GameFeatAppController.show(com.unity3d.player.UnityPlayer.currentActivity)").Length - 1);
@@ -247,7 +247,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J14_TheViewKeepsItsAspectCentredOnWiderAndAtTheTopOnTallerScreens() {
+	public void TheViewKeepsItsAspectCentredOnWiderAndAtTheTopOnTallerScreens() {
 		foreach(var screen in new[] { (1280, 960, 320, 0), (640, 1136, 0, 176) }) {
 			Screen.width = screen.Item1;
 			Screen.height = screen.Item2;
@@ -258,7 +258,7 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void J15_OneSoundManagerPlaysTheGameMusicAndRoundRobinsTheEffects() {
+	public void OneSoundManagerPlaysTheGameMusicAndRoundRobinsTheEffects() {
 		Play("tap Start", "tap Back", "tap Help", "tap Back");
 		SoundManager sound = SoundManager.Instance;
 		Assert.All(sound.sePlayers, p => Assert.Equal("CLICK", p.clip.name));
