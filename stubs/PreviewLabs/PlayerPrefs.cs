@@ -21,10 +21,17 @@ namespace PreviewLabs {
 			}
 		}
 
+		// The prefs, read from the file on first use.
+		private static Dictionary<string, string> Values {
+			get {
+				if(values == null) Open(path);
+				return values;
+			}
+		}
+
 		private static string Get(string key) {
-			if(values == null) Open(path);
 			string value;
-			return values.TryGetValue(key, out value) ? value : null;
+			return Values.TryGetValue(key, out value) ? value : null;
 		}
 
 		public static int GetInt(string key, int defaultValue) {
@@ -38,18 +45,15 @@ namespace PreviewLabs {
 		}
 
 		public static void SetInt(string key, int value) {
-			Get(key);
-			values[key] = value.ToString();
+			Values[key] = value.ToString();
 		}
 
 		public static void SetBool(string key, bool value) {
-			Get(key);
-			values[key] = value.ToString();
+			Values[key] = value.ToString();
 		}
 
 		public static void Flush() {
-			Get("");
-			File.WriteAllLines(path, values.Select(pair => pair.Key + "=" + pair.Value));
+			File.WriteAllLines(path, Values.Select(pair => pair.Key + "=" + pair.Value));
 		}
 	}
 }
